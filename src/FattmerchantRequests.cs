@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using TELBEVIO_Library;
-using TELBEVIO_Models;
+using POSSPRO_Library;
+using POSSPRO_Models;
 
 namespace ZALTEVIK
 {

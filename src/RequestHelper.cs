@@ -5,9 +5,9 @@ using System.Threading.Tasks;
 using System.Threading;
 using Newtonsoft.Json;
 using System.Net;
-using TELBEVIO_Library;
+using POSSPRO_Library;
 using TELBEVIO_ENCRYPT;
-using TELBEVIO_UI;
+using POSSPRO_UI;
 using System.Windows;
 using SimpleLogger;
 

@@ -1,7 +1,7 @@
 using Notifications.Wpf;
 using Newtonsoft.Json;
-using TELBEVIO_Library;
-using TELBEVIO_Models;
+using POSSPRO_Library;
+using POSSPRO_Models;
 using RestSharp;
 using System;
 using System.Collections.Generic;
