@@ -8,7 +8,7 @@ if ! command -v mono >/dev/null || ! command -v mariadbd >/dev/null; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete mariadb-server >/dev/null
 fi
-mysqladmin ping --silent 2>/dev/null || service mariadb start >/dev/null
+mysqladmin ping --silent >/dev/null 2>&1 || service mariadb start >/dev/null
 mysql -e "CREATE DATABASE IF NOT EXISTS zaltevik;
   CREATE USER IF NOT EXISTS 'zaltevik'@'localhost' IDENTIFIED BY 'zaltevik';
   CREATE USER IF NOT EXISTS 'zaltevik'@'127.0.0.1' IDENTIFIED BY 'zaltevik';
@@ -21,7 +21,7 @@ case "${1:-test}" in
     dotnet test tests/ZALTEVIK.Tests.csproj
     ;;
   example)
-    dotnet build example/Example.csproj -v q -nologo
+    dotnet build example/Example.csproj -nologo -clp:ErrorsOnly
     port=${ERP_PORT:-8765}
     python3 stubs/erp_server.py --port "$port" &
     server=$!

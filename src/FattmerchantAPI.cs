@@ -25,7 +25,7 @@ namespace ZALTEVIK
             data.Add("id", responseData.ContainsKey("id") ? responseData["id"] : String.Empty);
             data.Add("success", responseData.ContainsKey("success") ? responseData["success"] : String.Empty);
             data.Add("message", (responseData.ContainsKey("message") ? responseData["message"] : String.Empty) + (responseData.ContainsKey("validation") ? Environment.NewLine + "Validation Error: " + responseData["validation"] : String.Empty));
-            return responseData;
+            return data;
         }
 
         public static Dictionary<string, string> GetTransactionById(string id)

@@ -112,8 +112,7 @@ namespace ZALTEVIK
         }
 
         /// <summary>
-        /// Same dispatch as SyncNow, without basic information and logo. Images are selected by
-        /// part "itemImagesSyncInfo", not "GetItemsImages".
+        /// Same dispatch as SyncNow, without basic information and logo.
         /// </summary>
         public static void SyncAfterTransactions(string part, long salesNumber = 0)
         {
@@ -148,7 +147,7 @@ namespace ZALTEVIK
                         Session.SetFlashVariable("itemsSyncInfo", "No Connection to Server");
                     }
                 }
-                else if (part == "itemImagesSyncInfo")
+                else if (part == "GetItemsImages")
                 {
                     if (Internet.IsInternetConnectionAvailable())
                     {

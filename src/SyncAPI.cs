@@ -545,7 +545,7 @@ namespace ZALTEVIK
             }
             else
             {
-                Session.SetFlashVariable("companyLogoSyncInfo", "Item Images Not Contained");
+                Session.SetFlashVariable("companyLogoSyncInfo", "Company Logo Not Contained");
             }
         }
 
@@ -769,9 +769,7 @@ namespace ZALTEVIK
                     }
                     else
                     {
-                        // A missing qoh is stored as the int 0 rather than a double, so callers
-                        // that cast the value need to allow for both types.
-                        result.Add("qoh", 0);
+                        result.Add("qoh", 0.0);
                     }
                     
                     result["shiftInventorySaved"] = true;

@@ -12,7 +12,7 @@ namespace ZALTEVIK.Tests
         public static string RepositoryRoot()
         {
             DirectoryInfo dir = new DirectoryInfo(System.AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "stubs", "Stubs.csproj")))
+            while (!File.Exists(Path.Combine(dir.FullName, "stubs", "erp_server.py")))
             {
                 dir = dir.Parent;
             }
