@@ -3,6 +3,7 @@
 # scripts/run.sh example  the same preparation, then starts the stand-in servers and runs the example
 set -euo pipefail
 cd "$(dirname "$0")/.."
+export ALSA_CONFIG_PATH="$PWD/scripts/asound.conf"
 
 if ! command -v mono >/dev/null || ! command -v mariadbd >/dev/null; then
   apt-get update -qq
