@@ -19,7 +19,8 @@ mysql zaltevik < src/POSSPRO_Library/schema.sql
 
 case "${1:-test}" in
   test)
-    dotnet test tests/ZALTEVIK.Tests.csproj
+    dotnet test tests/ZALTEVIK.Tests.csproj | tee /tmp/zaltevik-test.log
+    sed -n 's/.*Failed: *\([0-9]*\), Passed: *\([0-9]*\), Skipped: *\([0-9]*\).*/\2 passed, \1 failed, \3 skipped/p' /tmp/zaltevik-test.log
     ;;
   example)
     dotnet build example/Example.csproj -nologo -clp:ErrorsOnly
