@@ -23,7 +23,7 @@ case "${1:-test}" in
     sed -n 's/.*Failed: *\([0-9]*\), Passed: *\([0-9]*\), Skipped: *\([0-9]*\).*/\2 passed, \1 failed, \3 skipped/p' /tmp/zaltevik-test.log
     ;;
   example)
-    dotnet build example/Example.csproj -nologo -clp:ErrorsOnly
+    dotnet build example/Example.csproj -nologo -clp:"ErrorsOnly;NoSummary"
     port=${ERP_PORT:-8765}
     python3 stubs/erp_server.py --port "$port" &
     server=$!

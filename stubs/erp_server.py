@@ -425,7 +425,8 @@ class Handler(BaseHTTPRequestHandler):
             charge = next((c for c in s.charges if c["id"] == parts[1]), None)
             if charge is None:
                 return 404, {}
-            return 200, {k: charge[k] for k in ("id", "success", "message")}
+            return 200, {k: str(charge[k]) for k in ("id", "success", "message", "total", "tax", "subtotal", "invoiceId",
+                                                      "printReceipt", "register")}
         return 404, {"error": "unknown end point " + route}
 
     def queue_charge(self, params):

@@ -35,6 +35,11 @@ namespace ZALTEVIK.Tests
             Dictionary<string, string> fetched = FattmerchantAPI.GetTransactionById(charge["id"]);
             Assert.Equal(new Dictionary<string, string> { { "id", charge["id"] }, { "success", "true" }, { "message", "Charge approved" } }, fetched);
 
+            Dictionary<string, string> queued = FattmerchantRequests.GetTransactionById(charge["id"], true);
+            Assert.Equal(new[] { "12.5", "2.5", "10.0", "Merchant", "T-100" },
+                new[] { queued["total"], queued["tax"], queued["subtotal"], queued["printReceipt"], queued["register"] });
+            Assert.Matches("^1001-[0-9]{6}$", queued["invoiceId"]);
+
             Dictionary<string, string> unknown = FattmerchantAPI.GetTransactionById("no-such-id");
             Assert.Equal(new Dictionary<string, string> { { "id", "no-such-id" }, { "success", "false" }, { "message", "wait, response has no message" } }, unknown);
         }
