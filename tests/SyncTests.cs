@@ -127,6 +127,11 @@ namespace ZALTEVIK.Tests
             Session.settings.company_id = 2;
             RequestController.SyncNow("GetCompanyLogo");
             Assert.Equal("No Logo for Current Company", Session.GetFlashVariable("companyLogoSyncInfo"));
+
+            // A server that does not know the end point answers without logoExists.
+            Session.ApiUrl = Erp.Url + "old-api/";
+            RequestController.SyncNow("GetCompanyLogo");
+            Assert.Equal("Company Logo Not Contained", Session.GetFlashVariable("companyLogoSyncInfo"));
         }
 
         private static void InsertUnsyncedRows()
