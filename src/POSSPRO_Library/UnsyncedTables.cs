@@ -51,8 +51,7 @@ namespace POSSPRO_Library
         /// </summary>
         public static int MarkSynced(string table, List<Dictionary<string, string>> echoedRows)
         {
-            return MarkSynced(table, (echoedRows ?? new List<Dictionary<string, string>>())
-                .Where(row => row.ContainsKey("id")).Select(row => Convert.ToInt64(row["id"])));
+            return MarkSynced(table, echoedRows.Where(row => row.ContainsKey("id")).Select(row => Convert.ToInt64(row["id"])));
         }
     }
 
@@ -102,7 +101,7 @@ namespace POSSPRO_Library
 
         public static int UpdateBatchToSync(long[] ids)
         {
-            return UnsyncedRows.MarkSynced("pos_shifts", ids ?? new long[0]);
+            return UnsyncedRows.MarkSynced("pos_shifts", ids);
         }
     }
 
