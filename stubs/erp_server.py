@@ -126,8 +126,8 @@ class Handler(BaseHTTPRequestHandler):
 
     def handle_request(self, method):
         url = urlsplit(self.path)
-        query = dict(parse_qsl(url.query, keep_blank_values=True))
         self.query_pairs = parse_qsl(url.query, keep_blank_values=True)
+        query = dict(self.query_pairs)
         form, files = self.read_body() if method == "POST" else ({}, {})
         params = dict(query, **form)
         parts = [p for p in url.path.split("/") if p]
