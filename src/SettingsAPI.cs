@@ -53,8 +53,9 @@ namespace ZALTEVIK
         public static void GetSettingsCashClients(long cash_group_id)
         {
             List<Client> clients = SetupRequests.GetSettingsCashClientsByCashGroup(cash_group_id);
-            // Keeps rows of type 'Cr' and replaces all other clients. It runs even when the fetch
-            // returned an empty list, so a failed request removes the non-'Cr' clients.
+            // Keeps rows of type 'Cr' and replaces all other clients. A failed request yields an
+            // empty list, which leaves the clients as they are.
+            if (clients.Count == 0) return;
             DBConnect.ExecuteQuery("Delete from clients where type <> 'Cr'", "");            
             Clients.InsertBatch(clients);
         }
@@ -150,8 +151,8 @@ namespace ZALTEVIK
         public static void GetClients(long company_id)
         {
             List<Client> clients = SetupRequests.GetClients(company_id);
-            // The table is truncated even when the request failed and returned an empty list,
-            // which leaves no clients, and the sync time is still recorded.
+            // A failed request yields an empty list: the clients and the last sync time stay.
+            if (clients.Count == 0) return;
             DBConnect.TruncateTable("clients");
             Clients.InsertBatch(clients);
 
@@ -162,8 +163,9 @@ namespace ZALTEVIK
         public static void GetItems(long company_id)
         {
             List<Item> items = SetupRequests.GetItems(company_id);
-            // As with clients, an empty result from a failed request clears items and still
-            // records a sync.
+            // As with clients, an empty result from a failed request keeps the items and the
+            // last sync time.
+            if (items.Count == 0) return;
             DBConnect.TruncateTable("items");
             Items.InsertBatch(items);
 

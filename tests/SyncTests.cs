@@ -219,6 +219,14 @@ namespace ZALTEVIK.Tests
             SettingsAPI.GetItems(1);
             Assert.Equal(3L, Count("SELECT COUNT(*) FROM clients"));
             Assert.Equal(3L, Count("SELECT COUNT(*) FROM items"));
+
+            // Failed fetches keep the rows and the last sync time.
+            SystemPreferences.SetLastSyncTime(new DateTime(2026, 1, 1));
+            Erp.GoOffline();
+            Erp.Shown(() => { SettingsAPI.GetClients(1); SettingsAPI.GetItems(1); SettingsAPI.GetSettingsCashClients(100); });
+            Assert.Equal(3L, Count("SELECT COUNT(*) FROM clients"));
+            Assert.Equal(3L, Count("SELECT COUNT(*) FROM items"));
+            Assert.Equal("2026-01-01 00:00:00", SystemPreferences.LoadRecordByDescription("LastSyncTime").preferenceValue);
         }
 
         [Fact]
