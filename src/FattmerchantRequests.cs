@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using POSSPRO_Library;
 using POSSPRO_Models;
@@ -31,9 +32,9 @@ namespace ZALTEVIK
             RestSharp.RestRequest request = new RestSharp.RestRequest();
             request.Method = RestSharp.Method.POST;
 
-            request.AddParameter("total", total.ToString());
-            request.AddParameter("meta[tax]", tax.ToString());
-            request.AddParameter("meta[subtotal]", Math.Round((total - tax), 2).ToString());
+            request.AddParameter("total", total.ToString(CultureInfo.InvariantCulture));
+            request.AddParameter("meta[tax]", tax.ToString(CultureInfo.InvariantCulture));
+            request.AddParameter("meta[subtotal]", Math.Round((total - tax), 2).ToString(CultureInfo.InvariantCulture));
             request.AddParameter("meta[invoiceId]", (invoiceId + "-"+ ToDBDateTime.FormatTimeAsString(DateTime.Now, "HHmmss")));
             if (PrintFattmerchantReceipt)
             {
@@ -83,7 +84,7 @@ namespace ZALTEVIK
             request.AddParameter("sort", "created_at");
             request.AddParameter("order", "DESC");
             request.AddParameter("type", "charge");
-            request.AddParameter("total", total.ToString());
+            request.AddParameter("total", total.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("startDate", ToDBDateTime.FormatDateTimeAsString(startDate, false));
 
 

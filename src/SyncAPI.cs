@@ -765,7 +765,7 @@ namespace ZALTEVIK
                 {
                     if (response.ContainsKey("qoh"))
                     {
-                        result.Add("qoh", Convert.ToDouble(response["qoh"]));
+                        result.Add("qoh", Convert.ToDouble(response["qoh"], System.Globalization.CultureInfo.InvariantCulture));
                     }
                     else
                     {

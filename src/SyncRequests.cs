@@ -5,6 +5,7 @@ using POSSPRO_Models;
 using RestSharp;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 
 namespace ZALTEVIK
@@ -34,7 +35,7 @@ namespace ZALTEVIK
             request.AddParameter("existingPosSettings[default_cash_group_id]", Validation.IfStringIsZeroReturnEmptyString(settings.default_cash_group_id.ToString()));
             request.AddParameter("existingPosSettings[default_cash_client_id]", Validation.IfStringIsZeroReturnEmptyString(settings.default_cash_client_id.ToString()));
             request.AddParameter("existingPosSettings[default_client_account_type_id]", Validation.IfStringIsZeroReturnEmptyString(settings.default_client_account_type_id.ToString()));
-            request.AddParameter("existingPosSettings[default_client_limit]", Validation.IfStringIsZeroReturnEmptyString(settings.default_client_limit.ToString()));
+            request.AddParameter("existingPosSettings[default_client_limit]", Validation.IfStringIsZeroReturnEmptyString(settings.default_client_limit.ToString(CultureInfo.InvariantCulture)));
             request.AddParameter("existingPosSettings[footer_message]", Validation.IfStringIsZeroReturnEmptyString(settings.footer_message));
             request.AddParameter("existingPosSettings[address_on_receipt]", Validation.IfStringIsZeroReturnEmptyString(settings.address_on_receipt));
             request.AddParameter("existingPosSettings[phone_number_on_receipt]", Validation.IfStringIsZeroReturnEmptyString(settings.phone_number_on_receipt));
@@ -366,12 +367,11 @@ namespace ZALTEVIK
             request.Timeout = Config.requestsTimeout;
 
             request.AddParameter("provider", provider);
-            // Amounts are sent with ToString() and the current culture, so the decimal separator
-            // follows the machine settings.
-            request.AddParameter("amount", amount.ToString());
+            // Amounts are sent in the invariant culture, with a point as decimal separator.
+            request.AddParameter("amount", amount.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("currency_id", currency_id.ToString());
             request.AddParameter("account_id", account_id.ToString());
-            request.AddParameter("tipsAmount", tips.ToString());
+            request.AddParameter("tipsAmount", tips.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("mvtNumber", mvtNumber.ToString());
 
             Dictionary<string, string> response = RequestHelper.ExecutePost<Dictionary<string, string>>(request, "cc_payments/push_payment/", showErrorMessage);
@@ -504,7 +504,7 @@ namespace ZALTEVIK
             request.AddParameter("cardNumber", cardNumber);
             request.AddParameter("client_id", client_id);
             request.AddParameter("currency_id", currency_id);
-            request.AddParameter("cardAmount", cardAmount);
+            request.AddParameter("cardAmount", cardAmount.ToString(CultureInfo.InvariantCulture));
 
             Dictionary<string, string> response = RequestHelper
                 .ExecutePost<Dictionary<string, string>>(request, "data_sync/add_giftcard_payment", true);
@@ -537,9 +537,9 @@ namespace ZALTEVIK
             request.AddParameter("client[email]", client.email);
             request.AddParameter("client[salesman_id]", client.salesman_id);
             request.AddParameter("client[reference_id]", client.reference_id);
-            request.AddParameter("client[limit]", client.limit);
+            request.AddParameter("client[limit]", client.limit.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("client[priority]", client.priority);
-            request.AddParameter("client[comm]", client.comm);
+            request.AddParameter("client[comm]", client.comm.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("client[financialRegistrationNumber]", client.financialRegistrationNumber);
 
             request.AddParameter("loyaltyCard[cardNbr]", loyaltyCardNumber);
@@ -577,8 +577,8 @@ namespace ZALTEVIK
             request.AddParameter("discount[itemCode]", discount.itemCode);
             request.AddParameter("discount[client_id]", discount.client_id);
             request.AddParameter("discount[cash_client_id]", discount.cash_client_id);
-            request.AddParameter("discount[discount]", discount.discount);
-            request.AddParameter("discount[sellingPrice]", discount.sellingPrice);
+            request.AddParameter("discount[discount]", discount.discount.ToString(CultureInfo.InvariantCulture));
+            request.AddParameter("discount[sellingPrice]", discount.sellingPrice.ToString(CultureInfo.InvariantCulture));
 
             Dictionary<string, string> response = RequestHelper
                 .ExecutePost<Dictionary<string, string>>(request, "clients/save_discount_matrix", true);
@@ -610,7 +610,7 @@ namespace ZALTEVIK
 
         /// <summary>
         /// Posts one item quantity change for a shift and warehouse; the quantity is formatted with
-        /// the current culture.
+        /// the invariant culture.
         /// </summary>
         public static Dictionary<string, string> saveLocalPosShiftInventory(
             long warehouse_id,
@@ -622,7 +622,7 @@ namespace ZALTEVIK
             var request = new RestRequest();
             request.AddParameter("warehouse_id", warehouse_id);
             request.AddParameter("item_id", item_id);
-            request.AddParameter("qty", qty.ToString());
+            request.AddParameter("qty", qty.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("shift", shift);
 
             Dictionary<string, string> response = RequestHelper

@@ -56,8 +56,9 @@ def text(value):
 
 
 def number(value, default=0.0):
+    """A decimal as a server reads it: "12,5" is no number."""
     try:
-        return float(str(value).replace(",", "."))
+        return float(str(value))
     except ValueError:
         return default
 

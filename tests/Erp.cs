@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -76,6 +77,23 @@ namespace ZALTEVIK.Tests
                 Console.SetOut(original);
             }
             return output.ToString();
+        }
+
+        /// <summary>
+        /// Runs the action as on a machine whose culture writes 12.5 as "12,5".
+        /// </summary>
+        public static void InCommaCulture(Action action)
+        {
+            CultureInfo original = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = original;
+            }
         }
 
         private static void PointSessionAt(string url)

@@ -42,6 +42,12 @@ namespace ZALTEVIK.Tests
 
             Dictionary<string, string> unknown = FattmerchantAPI.GetTransactionById("no-such-id");
             Assert.Equal(new Dictionary<string, string> { { "id", "no-such-id" }, { "success", "false" }, { "message", "wait, response has no message" } }, unknown);
+
+            // A machine that writes "12,5" queues the same figures and finds the charge by its total.
+            Erp.InCommaCulture(() => charge = FattmerchantAPI.TerminalChargeQueue(12.5, 2.5, "1004", false));
+            queued = FattmerchantRequests.GetTransactionById(charge["id"], true);
+            Assert.Equal(new[] { "12.5", "2.5", "10.0" }, new[] { queued["total"], queued["tax"], queued["subtotal"] });
+            Erp.InCommaCulture(() => Assert.Equal(charge["id"], FattmerchantAPI.SearchLastTransaction(12.5)["id"]));
         }
 
         [Fact]

@@ -50,13 +50,20 @@ namespace ZALTEVIK.Tests
             Assert.Contains("at most the card balance of 30.00", Session.GetFlashVariable("giftCardError"));
             Assert.Null(Session.GetFlashObject("giftCard"));
             Assert.Equal(30.0, RequestController.fetchGiftCardBalance("GC-1000", "USD").balance);
+
+            // A machine that writes "0,5" still pays 0.5.
+            Erp.InCommaCulture(() => RequestController.saveGiftCardPayment("GC-1000", 101, 0.5, 1));
+            Assert.Equal(29.5, ((GiftCard)Session.GetFlashObject("giftCard")).balance);
         }
 
         [Fact]
         public void CashClientIsSavedWithItsLoyaltyCard()
         {
-            Client client = new Client { client_id = 100, name = "New Client", phone1 = "555-0199" };
-            Dictionary<string, object> saved = RequestController.saveCashClient(client, "LC-2002", "1");
+            // Saved on a machine that writes "250,5": the limit still arrives as 250.5.
+            Client client = new Client { client_id = 100, name = "New Client", phone1 = "555-0199", limit = 250.5 };
+            Dictionary<string, object> saved = null;
+            Erp.InCommaCulture(() => saved = RequestController.saveCashClient(client, "LC-2002", "1"));
+            Assert.Equal(250.5, ((Client)saved["client"]).limit);
 
             Assert.True((bool)saved["clientSaved"]);
             Assert.True((bool)saved["cardSaved"]);
@@ -87,10 +94,13 @@ namespace ZALTEVIK.Tests
         [Fact]
         public void ClientDiscountIsSavedWithANewIdThenDeleted()
         {
-            DiscSellpriceMatrix discount = new DiscSellpriceMatrix { company_id = 1, item_id = 2, client_id = 101, discount = 15, fromDateInt = 20260101, toDateInt = 20261231 };
-            Dictionary<string, object> saved = RequestController.saveClientDiscount("Bread", discount);
+            // Saved on a machine that writes "12,5": the discount still arrives as 12.5.
+            DiscSellpriceMatrix discount = new DiscSellpriceMatrix { company_id = 1, item_id = 2, client_id = 101, discount = 12.5, fromDateInt = 20260101, toDateInt = 20261231 };
+            Dictionary<string, object> saved = null;
+            Erp.InCommaCulture(() => saved = RequestController.saveClientDiscount("Bread", discount));
 
             Assert.True((bool)saved["discountSaved"]);
+            Assert.Equal(12.5, ((DiscSellpriceMatrix)saved["discount"]).discount);
             long id = ((DiscSellpriceMatrix)saved["discount"]).id;
             Assert.Equal(2L, id);
             Assert.True((bool)RequestController.deleteClientDiscount(id)["discountDeleted"]);
@@ -114,6 +124,9 @@ namespace ZALTEVIK.Tests
             Assert.True((bool)saved["shiftInventorySaved"]);
             Assert.Equal(-2.0, (double)saved["qoh"]);
             Assert.Equal(1.0, (double)RequestController.saveLocalPosShiftInventory(1, 2, 1, "SH-2")["qoh"]);
+            // A machine that writes "0,5" sends 0.5 and reads the reply's "0.5" as 0.5.
+            Erp.InCommaCulture(() => saved = RequestController.saveLocalPosShiftInventory(1, 2, 0.5, "SH-2"));
+            Assert.Equal(0.5, (double)saved["qoh"]);
 
             DataTable negative = SyncAPI.GetPosShiftNegativeInventorybyWarehouseDT("SH-2", 0);
             Assert.Equal(1, negative.Rows.Count);
@@ -143,6 +156,10 @@ namespace ZALTEVIK.Tests
             Assert.Equal("12.5", fetched["amount"]);
             Assert.Equal("0", SyncAPI.FetchSquarePayment(pushed["id"], "other")["id"]);
             Assert.Equal("0", SyncAPI.PushSquarePayment("Square", 0, 1, 1, 0, 1002)["id"]);
+
+            // A machine that writes "12,5" still sends 12.5 and 1.5.
+            Erp.InCommaCulture(() => pushed = SyncAPI.PushSquarePayment("Square", 12.5, 1, 1, 1.5, 1003));
+            Assert.Equal(new[] { "12.5", "1.5" }, new[] { pushed["amount"], pushed["tipsAmount"] });
         }
 
         [Fact]
@@ -163,6 +180,11 @@ namespace ZALTEVIK.Tests
             string echo = RequestHelper.TestApiEcho(body, false);
             Assert.Equal(Environment.NewLine + "Get Data: " + Environment.NewLine
                 + string.Join(Environment.NewLine, "shifts[0][id]=7", "smvtheaders[0][id]=1", "smvtheaders[0][total]=10"), echo);
+
+            // An async POST keeps its method: its parameters go in the body, not the echoed query.
+            RestSharp.RestRequest post = new RestSharp.RestRequest();
+            post.AddParameter("shift", "SH-1");
+            Assert.Equal("", RequestHelper.ExecuteAsync<Dictionary<string, string>>(post, "testing_only/echo/", RestSharp.Method.POST, false).Result["getData"]);
         }
 
         [Fact]
