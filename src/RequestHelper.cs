@@ -152,7 +152,7 @@ namespace ZALTEVIK
 
 
             CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
-            IRestResponse response = await restClient.ExecuteGetTaskAsync(request);
+            IRestResponse response = await restClient.ExecuteAsync(request, cancellationTokenSource.Token);
 
             if (response.ErrorException != null)
             {
