@@ -63,7 +63,7 @@ namespace ZALTEVIK
                         data.Add("message", FmTran.message);
                         // authcode and pnref are added together, and only when an auth code is
                         // present.
-                        if (!String.IsNullOrEmpty(FmTran.response.AuthCode)) { data.Add("authcode", FmTran.response.AuthCode); data.Add("pnref", FmTran.response.PNRef); }
+                        if (FmTran.response != null && !String.IsNullOrEmpty(FmTran.response.AuthCode)) { data.Add("authcode", FmTran.response.AuthCode); data.Add("pnref", FmTran.response.PNRef); }
                     }
                     else
                     {
