@@ -24,51 +24,51 @@ namespace ZALTEVIK
 
             if (rBody.ContainsKey("shifts"))
             {
-                int myk = 0;
+                int rowIndex = 0;
 
-                string myKeyIndexs = "";
+                string keyPrefix = "";
 
-                foreach (Dictionary<string, string> myB in rBody["shifts"])
+                foreach (Dictionary<string, string> row in rBody["shifts"])
                 {
 
-                    myKeyIndexs = "shifts[" + myk + "][";
+                    keyPrefix = "shifts[" + rowIndex + "][";
 
-                    foreach (KeyValuePair<string, string> keyValue in myB)
+                    foreach (KeyValuePair<string, string> keyValue in row)
                     {
-                        request.AddParameter(myKeyIndexs + keyValue.Key + "]", keyValue.Value);
+                        request.AddParameter(keyPrefix + keyValue.Key + "]", keyValue.Value);
                     }
 
-                    myk++;
+                    rowIndex++;
                 }
             }
 
 
             if (rBody.ContainsKey("smvtheaders"))
             {
-                int myk = 0;
+                int rowIndex = 0;
 
-                string myKeyIndexs = "";
+                string keyPrefix = "";
 
-                foreach (Dictionary<string, string> myB in rBody["smvtheaders"])
+                foreach (Dictionary<string, string> row in rBody["smvtheaders"])
                 {
 
-                    myKeyIndexs = "smvtheaders[" + myk + "][";
+                    keyPrefix = "smvtheaders[" + rowIndex + "][";
 
-                    foreach (KeyValuePair<string, string> keyValue in myB)
+                    foreach (KeyValuePair<string, string> keyValue in row)
                     {
-                        request.AddParameter(myKeyIndexs + keyValue.Key + "]", keyValue.Value);
+                        request.AddParameter(keyPrefix + keyValue.Key + "]", keyValue.Value);
                     }
 
-                    myk++;
+                    rowIndex++;
                 }
             }
 
 
-            Dictionary<string, string> dataD = ExecuteGet<Dictionary<string, string>>(request, "testing_only/echo/", showErrorMessage);
+            Dictionary<string, string> response = ExecuteGet<Dictionary<string, string>>(request, "testing_only/echo/", showErrorMessage);
 
-            if (dataD != null && dataD.ContainsKey("getData"))
+            if (response != null && response.ContainsKey("getData"))
             {
-                res = res + Environment.NewLine + "Get Data: " + Environment.NewLine + dataD["getData"].Replace("\\n", Environment.NewLine);
+                res = res + Environment.NewLine + "Get Data: " + Environment.NewLine + response["getData"].Replace("\\n", Environment.NewLine);
             }
 
             return res;
@@ -113,9 +113,7 @@ namespace ZALTEVIK
 
                 if (showErrorMessage == true)
                 {
-                    string mess = "";
-
-                    mess = "Something went wrong while communicating with the Online Server: [" + Session.ApiBaseUrl + "]"
+                    string message = "Something went wrong while communicating with the Online Server: [" + Session.ApiBaseUrl + "]"
     + Environment.NewLine + Environment.NewLine
     + "[End Point] - " + request.Resource.ToString() + Environment.NewLine
     + "[Status Error Number] - " + numericStatusCode.ToString() + Environment.NewLine
@@ -125,7 +123,7 @@ namespace ZALTEVIK
     + "[Response]: " + Environment.NewLine + response.Content + Environment.NewLine + Environment.NewLine
      + "Please try again later ...";
 
-                    APINotification.ShowMessageBox(null, mess, "Online Server Communication Error ", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                    APINotification.ShowMessageBox(null, message, "Online Server Communication Error ", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 }
             }
 
@@ -162,7 +160,7 @@ namespace ZALTEVIK
                 {
                     Int32 numericStatusCode = (Int32)response.StatusCode;
 
-                    string mess = "Something went wrong while communicating with the Online Server: [" + Session.ApiBaseUrl + "]"
+                    string message = "Something went wrong while communicating with the Online Server: [" + Session.ApiBaseUrl + "]"
     + Environment.NewLine + Environment.NewLine
     + "[End Point] - " + request.Resource.ToString() + Environment.NewLine
     + "[Status Error Number] - " + numericStatusCode + Environment.NewLine
@@ -171,7 +169,7 @@ namespace ZALTEVIK
     + "[Error Message] - " + response.ErrorException.ToString() + Environment.NewLine
    + "Please try again later ...";
 
-                    APINotification.ShowMessageBox(null, mess, "Online Server Communication Error ", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                    APINotification.ShowMessageBox(null, message, "Online Server Communication Error ", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
 
                 }
 
@@ -226,10 +224,10 @@ namespace ZALTEVIK
                 data += Session.settings.register_number.ToString();
                 data += Session.InstallationId;
 
-                ArrayPointer<byte> arrD = new ArrayPointer<byte>(System.Text.Encoding.UTF8.GetBytes(EncodeMD5.Encode(data) + "\0"));
-                ArrayPointer<byte> arrK = new ArrayPointer<byte>(System.Text.Encoding.UTF8.GetBytes(Session.InstallationId + "\0"));
+                ArrayPointer<byte> password = new ArrayPointer<byte>(System.Text.Encoding.UTF8.GetBytes(EncodeMD5.Encode(data) + "\0"));
+                ArrayPointer<byte> salt = new ArrayPointer<byte>(System.Text.Encoding.UTF8.GetBytes(Session.InstallationId + "\0"));
 
-                Session.ApiAuthHash = CryptImpl.CryptMd5(arrD, arrK);
+                Session.ApiAuthHash = CryptImpl.CryptMd5(password, salt);
             }
 
             request.AddHeader("Authorizetion", "bearer " + Session.ApiAuthHash);
@@ -284,7 +282,7 @@ namespace ZALTEVIK
 
                 if (showErrorMessage == true)
                 {
-                    string mess = "Something went wrong while communicating with the Online Server: [" + Session.FattmerchantApiBaseUrl + "]"
+                    string message = "Something went wrong while communicating with the Online Server: [" + Session.FattmerchantApiBaseUrl + "]"
     + Environment.NewLine + Environment.NewLine
     + "[End Point] - " + request.Resource.ToString() + Environment.NewLine
     + "[Status Error Number] - " + numericStatusCode.ToString() + Environment.NewLine
@@ -294,7 +292,7 @@ namespace ZALTEVIK
     + "[Response]: " + Environment.NewLine + response.Content + Environment.NewLine + Environment.NewLine
      + "Please try again later ...";
 
-                    APINotification.ShowMessageBox(null, mess, "Online Server Communication Error ", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                    APINotification.ShowMessageBox(null, message, "Online Server Communication Error ", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 }
             }
 
