@@ -115,7 +115,7 @@ namespace ZALTEVIK
                 {
                     string message = "Something went wrong while communicating with the Online Server: [" + Session.ApiBaseUrl + "]"
     + Environment.NewLine + Environment.NewLine
-    + "[End Point] - " + request.Resource.ToString() + Environment.NewLine
+    + "[End Point] - " + request.Resource + Environment.NewLine
     + "[Status Error Number] - " + numericStatusCode.ToString() + Environment.NewLine
     + "[Status Error Code] - " + response.StatusCode.ToString() + Environment.NewLine
     + "[Status Error Message] - " + response.ResponseStatus.ToString() + Environment.NewLine
@@ -162,7 +162,7 @@ namespace ZALTEVIK
 
                     string message = "Something went wrong while communicating with the Online Server: [" + Session.ApiBaseUrl + "]"
     + Environment.NewLine + Environment.NewLine
-    + "[End Point] - " + request.Resource.ToString() + Environment.NewLine
+    + "[End Point] - " + request.Resource + Environment.NewLine
     + "[Status Error Number] - " + numericStatusCode + Environment.NewLine
     + "[Status Error Code] - " + response.StatusCode.ToString() + Environment.NewLine
     + "[Status Error Message] - " + response.ResponseStatus.ToString() + Environment.NewLine + Environment.NewLine
@@ -203,13 +203,13 @@ namespace ZALTEVIK
             foreach (RestResponseCookie cookie in Cookies)
             {
                 //remove old cookie if exists and update the new cookie!!!
-                if (Session.sessionCookies.ContainsKey(cookie.Name.ToString()) == false)
+                if (Session.sessionCookies.ContainsKey(cookie.Name) == false)
                 {
-                    Session.sessionCookies.Add(cookie.Name.ToString(), cookie.Value.ToString());
+                    Session.sessionCookies.Add(cookie.Name, cookie.Value);
                 }
                 else
                 {
-                    Session.sessionCookies[cookie.Name.ToString()] = cookie.Value.ToString();
+                    Session.sessionCookies[cookie.Name] = cookie.Value;
                 }
             }
         }
@@ -284,7 +284,7 @@ namespace ZALTEVIK
                 {
                     string message = "Something went wrong while communicating with the Online Server: [" + Session.FattmerchantApiBaseUrl + "]"
     + Environment.NewLine + Environment.NewLine
-    + "[End Point] - " + request.Resource.ToString() + Environment.NewLine
+    + "[End Point] - " + request.Resource + Environment.NewLine
     + "[Status Error Number] - " + numericStatusCode.ToString() + Environment.NewLine
     + "[Status Error Code] - " + response.StatusCode.ToString() + Environment.NewLine
     + "[Status Error Message] - " + response.ResponseStatus.ToString() + Environment.NewLine
@@ -305,13 +305,13 @@ namespace ZALTEVIK
             foreach (RestResponseCookie cookie in Cookies)
             {
                 //remove old cookie if exists and update the new cookie!!!
-                if (Session.fattmerchantSessionCookies.ContainsKey(cookie.Name.ToString()) == false)
+                if (Session.fattmerchantSessionCookies.ContainsKey(cookie.Name) == false)
                 {
-                    Session.fattmerchantSessionCookies.Add(cookie.Name.ToString(), cookie.Value.ToString());
+                    Session.fattmerchantSessionCookies.Add(cookie.Name, cookie.Value);
                 }
                 else
                 {
-                    Session.fattmerchantSessionCookies[cookie.Name.ToString()] = cookie.Value.ToString();
+                    Session.fattmerchantSessionCookies[cookie.Name] = cookie.Value;
                 }
             }
         }
