@@ -47,11 +47,11 @@ namespace ZALTEVIK
             request.AddParameter("promptCardType", "True");
             request.AddParameter("register", Session.FattmerchantTerminalId);
 
-            Dictionary<string, string> terminalsData = RequestHelper.ExecuteFattmerchantPost<Dictionary<string, string>>(request, "terminal/charge/queue", showErrorMessage);
+            Dictionary<string, string> chargeData = RequestHelper.ExecuteFattmerchantPost<Dictionary<string, string>>(request, "terminal/charge/queue", showErrorMessage);
 
-            if (terminalsData != null)
+            if (chargeData != null)
             {
-                return terminalsData;
+                return chargeData;
             }
             else
             {
@@ -64,11 +64,11 @@ namespace ZALTEVIK
         {
             RestSharp.RestRequest request = new RestSharp.RestRequest();
 
-            Dictionary<string, string> terminalsData = RequestHelper.ExecuteFattmerchantGet<Dictionary<string,string>>(request, "transaction/" + id, showErrorMessage);
+            Dictionary<string, string> transactionData = RequestHelper.ExecuteFattmerchantGet<Dictionary<string,string>>(request, "transaction/" + id, showErrorMessage);
 
-            if (terminalsData != null)
+            if (transactionData != null)
             {
-                return terminalsData;
+                return transactionData;
             }
             else
             {
