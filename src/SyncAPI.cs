@@ -39,10 +39,8 @@ namespace ZALTEVIK
                     // Only the exact string "1" counts as active. A missing key or any other value
                     // leaves the terminal inactive.
                     bool isActive =
-                        (response.ContainsKey("isActive") &&
-                         response["isActive"] == "1")
-                            ? true
-                            : false;
+                        response.ContainsKey("isActive") &&
+                        response["isActive"] == "1";
                     // The local settings are only replaced when the terminal is active and the
                     // server sent them. Otherwise the existing pos_settings row stays as it was.
                     if (isActive && response.ContainsKey("posSettings"))
@@ -139,16 +137,14 @@ namespace ZALTEVIK
         {
             // The reply is discarded, so nothing is shown or recorded. This call does not stamp
             // the last sync time either.
-            string response = SyncRequests.SendUnsyncedDataToServer(false, 0);
+            SyncRequests.SendUnsyncedDataToServer(false, 0);
         }
 
 
         public static Dictionary<string, string> PushSquarePayment(string provider, double amount, long currency_id,
             long account_id, double tips, long mvtNumber)
         {
-            Dictionary<string, string> response =
-                SyncRequests.SendSquarePayment(provider, amount, currency_id, account_id, tips, mvtNumber, true);
-            return response;
+            return SyncRequests.SendSquarePayment(provider, amount, currency_id, account_id, tips, mvtNumber, true);
         }
 
         public static Dictionary<string, string> FetchSquarePayment(string id, string pUID)
@@ -162,8 +158,7 @@ namespace ZALTEVIK
                 return zeroIdResponse;
             }
 
-            Dictionary<string, string> response = SyncRequests.GetSquarePayment(id, pUID, true);
-            return response;
+            return SyncRequests.GetSquarePayment(id, pUID, true);
         }
 
         public static void GetBasicInformation(long company_id, bool showErrorMessage)
@@ -557,8 +552,7 @@ namespace ZALTEVIK
         /// <returns></returns>
         public static GiftCard GetGiftCardBalance(string cardNumber, string currencyCode)
         {
-            GiftCard response = SyncRequests.GetGiftCardBalance(cardNumber, currencyCode);
-            return response;
+            return SyncRequests.GetGiftCardBalance(cardNumber, currencyCode);
         }
 
         /// <summary>

@@ -360,8 +360,6 @@ namespace ZALTEVIK
             bool showErrorMessage
         )
         {
-            string message = string.Empty;
-
             var request = new RestRequest();
             request.Method = Method.POST;
             request.Timeout = Config.requestsTimeout;
