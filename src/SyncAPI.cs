@@ -508,7 +508,7 @@ namespace ZALTEVIK
             {
                 if (response["logoExists"] == "1")
                 {
-                    string downloadedFileName = "CompanyLogo.png";
+                    string downloadedFileName = FilesAndFolders.LogoFileName;
                     string fileURL = response["logoURL"];
 
                     // Without a URL and hash there is nothing to compare, so no download happens,
